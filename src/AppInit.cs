@@ -3,8 +3,6 @@ using System.Windows.Controls;
 using System.ComponentModel;
 using System.Resources;
 
-using CADOn;
-using DataExchange;
 using FrameworkLib;
 using jpcomLib;
 using Microsoft.Win32;

@@ -152,7 +152,7 @@ namespace BraveLix
             if(this.UpdateInfo.Versions.Count > 0)
             {
                 ReleaseNotesDialog rnd = new ReleaseNotesDialog(this.UpdateInfo.Versions[0].ReleaseNotes);
-                Application.ShowModalDialog(this.Handle, rnd, true);
+                Autodesk.AutoCAD.ApplicationServices.Application.ShowModalDialog(this.Handle, rnd, true);
             }
         }
     }

@@ -1,12 +1,10 @@
 using System;
-using InteropXmlDataXfc;
 using System.Windows;
 
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Runtime;
 using System.Windows.Controls.Primitives;
 using System.Xml.Serialization;
-using DataExchange;
 using System.Text;
 using System.Resources;
 using System.Reflection;

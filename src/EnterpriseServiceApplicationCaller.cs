@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
-using Autodesk.AutoCAD.EditorInput;
 
 using EntServiceAppLib;
 

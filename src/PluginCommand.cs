@@ -2,9 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 
 using Autodesk.AutoCAD.ApplicationServices;
-using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.DatabaseServices;
-using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Runtime;
 
 using System.Runtime.ExceptionServices;
