@@ -61,12 +61,15 @@ namespace CADOnPlugin2011.Tests
         public void UploadOfTheCurrentDrawingSavesItIntoTheStore()
         {
             SignInWithSubscription();
-            Fixture.OpenDrawing("upload.dwg");
+            var drawing = Fixture.OpenDrawing("upload.dwg");
+            string opened = drawing.Name;
             Fixture.RunCommand<EnterpriseUploadCurrentDrawingCommand>();
 
             string stored = Path.Combine(Store, "upload.dwg");
             PluginFixture.WaitFor(() => File.Exists(stored));
             Assert.Equal("drawing upload.dwg", File.ReadAllText(stored));
+            Assert.NotEqual(opened, drawing.Name);
+            Assert.Equal(drawing.Name, Fixture.Plugin.CurrentContext.DocumentPath);
         }
 
         [Fact]
