@@ -91,6 +91,14 @@ namespace FrameworkLib
         string this[string section, string key] { get; }
     }
 
+    /// <summary>
+    /// No licence is read, so every protection value is empty.
+    /// </summary>
+    internal class AppProtection : IAppProtection
+    {
+        public string this[string section, string key] { get { return string.Empty; } }
+    }
+
     public delegate void _IAppEvents_OnProjectLoadedEventHandler(object project, bool recovered);
 
     /// <summary>
@@ -122,10 +130,7 @@ namespace FrameworkLib
 
         public long MainWindow { get; set; }
 
-        /// <summary>
-        /// No licence is read, so there is no protection data.
-        /// </summary>
-        public object Protection { get { return null; } }
+        public object Protection { get; } = new AppProtection();
 
         public object Commands { get; private set; }
 
