@@ -51,12 +51,14 @@ namespace CADOnPlugin2011.Tests
                 Plugin = new PluginExtension();
                 typeof(PluginExtension).GetField("_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Plugin);
                 typeof(PluginExtension).GetMethod("DoInitialize", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Plugin, null);
+                OnlineAfterLoad = Plugin.Online;
             });
         }
 
         public string Folder { get; }
         public PluginExtension Plugin { get; private set; }
         public Document Drawing { get; private set; }
+        public bool OnlineAfterLoad { get; private set; }
 
         /// <summary>
         /// Opens a drawing file, made with some contents, in the host; it becomes current.

@@ -37,7 +37,7 @@ namespace CADOnPlugin2011.Tests
                 Assert.IsType(type, plugin.GetPluginCommand(type));
             string pluginFolder = Path.GetDirectoryName(typeof(PluginExtension).Assembly.Location);
             Assert.Contains(pluginFolder + ";", (string)Host.GetSystemVariable("TRUSTEDPATHS"));
-            Assert.False(plugin.Online);
+            Assert.False(Fixture.OnlineAfterLoad);
         }
 
         [Fact]
@@ -59,6 +59,7 @@ namespace CADOnPlugin2011.Tests
             ribbon.RibbonControl.Tabs.Add(ours);
             ribbon.RibbonControl.Tabs.Add(other);
 
+            Fixture.Plugin.EnterpriseServiceClient.BasicServiceControl.SetModuleAvailable(2, false);
             RibbonServices.RibbonPaletteSet = ribbon;
             try
             {
