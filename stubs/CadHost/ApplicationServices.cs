@@ -126,8 +126,6 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
 
         public static void SetSystemVariable(string name, object value)
         {
-            if (!SystemVariables.ContainsKey(name))
-                throw new ArgumentException("Unknown system variable: " + name);
             SystemVariables[name] = value;
         }
     }
