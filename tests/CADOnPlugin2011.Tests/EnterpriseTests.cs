@@ -110,6 +110,17 @@ namespace CADOnPlugin2011.Tests
         }
 
         [Fact]
+        public void ExportWritesTheTemporaryToolsProjectToTheNamedFile()
+        {
+            SignInWithSubscription();
+            string output = Path.Combine(Fixture.Folder, "export.mjf");
+
+            string project = Fixture.ProjectLoadedBy(() => Fixture.RunCommand<ExportFileCommand>(",1," + output + ",{063BDB45-D741-4CDD-B57E-BDA35FEAC7C3}"));
+
+            Assert.Equal(File.ReadAllText(project), File.ReadAllText(output));
+        }
+
+        [Fact]
         public void EndPointIsEmptyWithoutTheSettingsFile()
         {
             Assert.Equal(string.Empty, new EnterpriseServiceOwner(Fixture.Folder, string.Empty).EndPoint);

@@ -87,18 +87,44 @@ namespace CADOnPlugin2011.Tests
 
         /// <summary>
         /// Runs a command as PluginExtension.ExecutePluginCommand does, and the whole of its chain.
+        /// Each step's result is disposed at once: the tools framework stand-in has done its work
+        /// when a step returns, and the results' events would call Dispatcher.Invoke, which Mono
+        /// lacks.
         /// </summary>
-        public void RunCommand<T>() where T : PluginCommandImpl
+        public void RunCommand<T>(string parameter = "") where T : PluginCommandImpl
         {
             Run(() =>
             {
                 PluginCommandImpl command = Plugin.GetPluginCommand(typeof(T));
-                Assert.True(command.CanExecute(string.Empty));
-                Assert.True(command.IsApplicable(string.Empty));
-                command.Execute(string.Empty, Plugin.CurrentContext, out CommandActionChain chain);
+                Assert.True(command.CanExecute(parameter));
+                Assert.True(command.IsApplicable(parameter));
+                command.Execute(parameter, Plugin.CurrentContext, out CommandActionChain chain);
                 while (!chain.Empty)
+                {
                     chain.ExecuteNext(out PluginCommandResult result);
+                    result?.Dispose();
+                }
             });
+        }
+
+        /// <summary>
+        /// Runs an action and answers the path of the tools project that was loaded while it ran.
+        /// </summary>
+        public string ProjectLoadedBy(Action action)
+        {
+            string project = null;
+            FrameworkLib._IAppEvents_OnProjectLoadedEventHandler loaded = (loadedProject, recovered) => project = (string)loadedProject;
+            Plugin.Application.OnProjectLoaded += loaded;
+            try
+            {
+                action();
+                WaitFor(() => project != null);
+            }
+            finally
+            {
+                Plugin.Application.OnProjectLoaded -= loaded;
+            }
+            return project;
         }
 
         public T WaitForForm<T>() where T : Form

@@ -1,8 +1,11 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Ribbon;
 using Autodesk.Windows;
 using BraveLix;
@@ -85,12 +88,53 @@ namespace CADOnPlugin2011.Tests
         }
 
         [Fact]
-        public void ToolsProgramIsNotOfferedWithoutTheToolsLicence()
+        public void ToolsProgramBehindTheLicenceGateRunsForTheCurrentDrawingAndFollowsItsSaves()
         {
             PluginCommandImpl tools = Fixture.Plugin.GetPluginCommand(typeof(CADOnToolsCommand));
+            Document drawing = Fixture.OpenDrawing("tools.dwg");
+            string WorkingDocumentName()
+            {
+                new CADOnToolsWorkingDocumentHolder().GetWorkingDocumentName(out string name);
+                return name;
+            }
 
             Assert.True(tools.CanExecute(string.Empty));
             Assert.False(tools.IsApplicable(string.Empty));
+            Fixture.Run(() =>
+            {
+                tools.Execute(string.Empty, Fixture.Plugin.CurrentContext, out CommandActionChain chain);
+                while (!chain.Empty)
+                    chain.ExecuteNext(out PluginCommandResult result);
+            });
+
+            Process process = SelvatroToolsProcess.Process;
+            Assert.NotNull(process);
+            try
+            {
+                Assert.False(process.HasExited);
+                Assert.False(tools.CanExecute(string.Empty));
+                Assert.Equal(drawing.Name, WorkingDocumentName());
+                string saved = Path.Combine(Fixture.Folder, "tools saved.dwg");
+                Fixture.Run(() => drawing.Database.SaveAs(saved, DwgVersion.AC1027));
+                Assert.Equal(saved, WorkingDocumentName());
+            }
+            finally
+            {
+                process.Kill();
+            }
+            PluginFixture.WaitFor(() => tools.CanExecute(string.Empty));
+        }
+
+        [Fact]
+        public void ImportReadsTheFileIntoATemporaryToolsProjectAndClosesIt()
+        {
+            string points = Path.Combine(Fixture.Folder, "import.txt");
+            File.WriteAllText(points, "1,2,3");
+
+            string project = Fixture.ProjectLoadedBy(() => Fixture.RunCommand<ImportFileCommand>(",1," + points + ","));
+
+            Assert.EndsWith("1,2,3", File.ReadAllText(project));
+            Assert.Null(typeof(FrameworkLib.ToolsApp).GetProperty("ProjectPath", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Fixture.Plugin.Application));
         }
 
         [Fact]
