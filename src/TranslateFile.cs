@@ -40,9 +40,8 @@ namespace BraveLix
 
                         if (strOut != null)
                         {
-                            // A duplicate source makes Add throw ArgumentException, which ends the
-                            // load with only the earlier pairs in the table.
-                            Table.Add(strIn, strOut);
+                            // A source given again takes its later translation.
+                            Table[strIn] = strOut;
                         }
 
                         strIn = null;                        

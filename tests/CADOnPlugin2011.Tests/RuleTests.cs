@@ -16,10 +16,10 @@ namespace CADOnPlugin2011.Tests
         }
 
         [Fact]
-        public void TranslationPairsBracketedLinesAndFallsBackToTheSource()
+        public void TranslationPairsBracketedLinesReadsPastARepeatedSourceAndFallsBackToTheSource()
         {
             var translate = new TranslateFile();
-            translate.Load(WriteTemp("[Cancel]\n[Abbrechen]\n[Save]\n[]\nno bracket\n[Lost]\n[Open]\n[Öffnen]\n"));
+            translate.Load(WriteTemp("[Cancel]\n[Abbrechen]\n[Save]\n[]\nno bracket\n[Lost]\n[Cancel]\n[Abbrechen]\n[Open]\n[Öffnen]\n"));
 
             Assert.Equal("Abbrechen", translate.Translate("Cancel"));
             Assert.Equal("Save", translate.Translate("Save"));
