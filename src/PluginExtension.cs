@@ -471,7 +471,12 @@ namespace BraveLix
 
         void OnRibbonPaletteSetCreatedImpl()
         {
+            // A palette set without its ribbon control yet has nothing to hook; the next drawing
+            // switch checks and updates the ribbon.
             if (Autodesk.AutoCAD.Ribbon.RibbonServices.RibbonPaletteSet.RibbonControl == null)
+                return;
+
+            if (!Autodesk.AutoCAD.Ribbon.RibbonServices.RibbonPaletteSet.RibbonControl.IsLoaded)
                 Autodesk.AutoCAD.Ribbon.RibbonServices.RibbonPaletteSet.RibbonControl.Loaded += OnRibbonControlLoaded;
             else
                 OnRibbonControlLoadedImpl();

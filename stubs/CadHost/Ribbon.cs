@@ -46,6 +46,8 @@ namespace Autodesk.Windows
     {
         public List<RibbonTab> Tabs { get; } = new List<RibbonTab>();
 
+        public bool IsLoaded { get; set; }
+
         public event RoutedEventHandler Loaded { add { } remove { } }
 
         public event EventHandler BackgroundRenderFinished;
