@@ -61,7 +61,7 @@ namespace BraveLix
                 Database db = HostApplicationServices.WorkingDatabase;
 
                 // Save events are subscribed only in drawing-upload mode. Each call to Init adds
-                // another pair of handlers to the same database.
+                // another pair of handlers to the same database, removed once its save is done.
                 if (FilePath == string.Empty)
                 {
                     // This is needed when uploading a project, so the drawing can be saved prior to that (See the SaveDrawing() method)
@@ -220,8 +220,16 @@ namespace BraveLix
                 // never called from the request method in this mode.
                 Document.Database.SaveAs(path, DwgVersion.AC1027);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // A failed save raises no SaveComplete, so the server is signalled here, with the
+                // drawing missing from its buffer.
+                Trace.Message(ex);
+                Handler?.SetReady();
+                Handler = null;
+                FilePath = string.Empty;
+                Document.Database.BeginSave -= new DatabaseIOEventHandler(OnBeginSave);
+                Document.Database.SaveComplete -= new DatabaseIOEventHandler(OnSaveComplete);
             }
         }
 
@@ -245,6 +253,9 @@ namespace BraveLix
                     // Done
                     Handler = null;
                     FilePath = string.Empty;
+                    // The request is done: the drawing's later saves are no longer followed.
+                    Document.Database.BeginSave -= new DatabaseIOEventHandler(OnBeginSave);
+                    Document.Database.SaveComplete -= new DatabaseIOEventHandler(OnSaveComplete);
                 }
             }
             catch (Exception)
@@ -270,8 +281,7 @@ namespace BraveLix
         /// <param name="pHandler">For Selvatro Tools, this is an event handler (IRequestEventsHandler object).</param>
         public void ImportFilesAsync(Array files, object pHandler)
         {
-            // SetReady is called once per array element, including elements that are not non-empty
-            // strings. An empty array never signals the handler.
+            // SetReady is called once, after every file has been queued, also for an empty array.
             foreach (object file in files)
             {
                 string filename = file as string;
@@ -286,11 +296,11 @@ namespace BraveLix
                     // example, "pts.txt" gives the parameter ",1,pts.txt,".
                     PluginExtension.Instance.ExecutePluginCommandAsNext(type, param, CommandContext);
                 }
-
-                Handler = (IRequestEventsHandler)pHandler;
-
-                Handler.SetReady();
             }
+
+            Handler = (IRequestEventsHandler)pHandler;
+
+            Handler.SetReady();
         }
     }
 }

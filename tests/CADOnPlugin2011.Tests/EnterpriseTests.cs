@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using BraveLix;
 using EntServiceAppLib;
 using Xunit;
@@ -127,7 +128,7 @@ namespace CADOnPlugin2011.Tests
         }
 
         [Fact]
-        public void CallerRefusesAMissingFolderAndIgnoresRequestsWhenDownloading()
+        public void CallerRefusesAMissingFolderIgnoresRequestsWhenDownloadingAndAnswersEachOtherRequestOnce()
         {
             string buffer = Path.Combine(Fixture.Folder, "buffer");
             Directory.CreateDirectory(buffer);
@@ -141,6 +142,23 @@ namespace CADOnPlugin2011.Tests
 
             Assert.Equal(0, handler.Ready);
             Assert.Empty(Directory.GetFileSystemEntries(buffer));
+
+            // The current drawing cannot be saved into a buffer folder that is gone: the service is
+            // answered all the same.
+            var drawing = new EnterpriseServiceApplicationCaller(null);
+            Fixture.Run(() =>
+            {
+                drawing.Init(SynchronizationContext.Current);
+                drawing.RequestCurrentProjectAsync(Path.Combine(Fixture.Folder, "gone"), handler);
+            });
+            PluginFixture.WaitFor(() => handler.Ready == 1);
+
+            // Files to import are answered once, and so is an empty list.
+            var importer = new EnterpriseServiceApplicationCaller(null);
+            importer.ImportFilesAsync(new[] { "a.txt", "b.txt" }, handler);
+            Assert.Equal(2, handler.Ready);
+            importer.ImportFilesAsync(new string[0], handler);
+            Assert.Equal(3, handler.Ready);
         }
     }
 }
