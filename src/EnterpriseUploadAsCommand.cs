@@ -23,6 +23,12 @@ namespace BraveLix
     private string TmpFilePath;
 
     /// <summary>
+    /// Records a temporary project that could not be created, so the steps meant for it are
+    /// skipped; it is reset at the start of each Execute.
+    /// </summary>
+    private bool ProjectNotCreated;
+
+    /// <summary>
     /// Default constructor.
     /// </summary>
     public EnterpriseUploadAsCommand()
@@ -64,6 +70,8 @@ namespace BraveLix
         result = null;
         return;
       }
+
+      ProjectNotCreated = false;
 
       // Order matters: the project must exist before the drawing is exported into it, the file
       // must exist before upload, and the project is closed last.
@@ -114,14 +122,22 @@ namespace BraveLix
       }
       catch (Exception e)
       {
-        // A failure is only traced; the result was already set above, so the chain still
-        // continues.
+        // No project is coming: nothing waits for it, and the steps meant for it are skipped.
         Trace.Message(e);
+        result.Dispose();
+        result = null;
+        ProjectNotCreated = true;
       }
     }
 
     private void ExportDrawingToSelvatroToolsProject(CommandContext context, object parameter, out PluginCommandResult result)
     {
+      if (ProjectNotCreated)
+      {
+        result = null;
+        return;
+      }
+
       Context = context;
       Parameter = parameter;
 
@@ -134,6 +150,12 @@ namespace BraveLix
 
     private void ExportSelvatroToolsProjectToFile(CommandContext context, object parameter, out PluginCommandResult result)
     {
+      if (ProjectNotCreated)
+      {
+        result = null;
+        return;
+      }
+
       Context = context;
       Parameter = parameter;
 
@@ -178,6 +200,12 @@ namespace BraveLix
 
     private void UploadFileToEnterprise(CommandContext context, object parameter, out PluginCommandResult result)
     {
+      if (ProjectNotCreated)
+      {
+        result = null;
+        return;
+      }
+
       Context = context;
       Parameter = parameter;
 
@@ -191,13 +219,19 @@ namespace BraveLix
 
     private void CloseSelvatroToolsProject(CommandContext context, object parameter, out PluginCommandResult result)
     {
+      if (ProjectNotCreated)
+      {
+        result = null;
+        return;
+      }
+
       Context = context;
       Parameter = parameter;
 
       try
       {
-        // Closing is attempted even if earlier steps failed, and any error is only traced so the
-        // finish message is still logged.
+        // Closing is attempted even if the export or upload failed, and any error is only traced
+        // so the finish message is still logged.
         PluginExtension.Instance.Application.CloseProject(true);
       }
       catch (Exception e)

@@ -11,6 +11,12 @@ namespace BraveLix
   public class ExportFileCommand : PluginCommand<ExportFileCommand>
   {
     /// <summary>
+    /// Records a temporary project that could not be created, so the steps meant for it are
+    /// skipped; it is reset at the start of each Execute.
+    /// </summary>
+    private bool ProjectNotCreated;
+
+    /// <summary>
     /// Default constructor.
     /// </summary>
     public ExportFileCommand()
@@ -38,6 +44,8 @@ namespace BraveLix
     /// <param name="result">Action chain.</param>
     public override void Execute(object parameter, CommandContext context, out CommandActionChain result)
     {
+      ProjectNotCreated = false;
+
       // The drawing goes into a throwaway tools project, is exported from there, and the project
       // is then closed.
       CommandActionChain commandActions = new CommandActionChain(parameter, context);
@@ -74,14 +82,22 @@ namespace BraveLix
       }
       catch (Exception e)
       {
-        // A creation failure is only traced; the later steps still run against whatever project is
-        // open.
+        // No project is coming: nothing waits for it, and the steps meant for it are skipped.
         Trace.Message(e);
+        result.Dispose();
+        result = null;
+        ProjectNotCreated = true;
       }
     }
 
     private void ExportDrawingToSelvatroToolsProject(CommandContext context, object parameter, out PluginCommandResult result)
     {
+      if (ProjectNotCreated)
+      {
+        result = null;
+        return;
+      }
+
       Trace.Message(string.Format(PluginExtension.Instance.ResourceManager.GetString("TraceMessagePreparingDataForExport")));
       object param = null;
       string strr = "Silent";
@@ -92,6 +108,12 @@ namespace BraveLix
 
     private void ExportSelvatroToolsProjectToFile(CommandContext context, object parameter, out PluginCommandResult result)
     {
+      if (ProjectNotCreated)
+      {
+        result = null;
+        return;
+      }
+
       Trace.Message(string.Format(PluginExtension.Instance.ResourceManager.GetString("TraceMessageDataPrepared")));
       Trace.Message(string.Format(PluginExtension.Instance.ResourceManager.GetString("TraceMessageExportingDataToFile")));
 
@@ -115,9 +137,16 @@ namespace BraveLix
 
     private void CloseSelvatroToolsProject(CommandContext context, object parameter, out PluginCommandResult result)
     {
+      if (ProjectNotCreated)
+      {
+        result = null;
+        return;
+      }
+
       try
       {
         // The project is always closed, even after a cancel, so no temporary project stays open.
+        // Only a project that was never created is not closed, so another one stays open.
         PluginExtension.Instance.Application.CloseProject(true);
       }
       catch (Exception e)

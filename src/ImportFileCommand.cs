@@ -17,6 +17,12 @@ namespace BraveLix
     private bool WasCancelled;
 
     /// <summary>
+    /// Records a temporary project that could not be created, so the steps meant for it are
+    /// skipped; it is reset at the start of each Execute.
+    /// </summary>
+    private bool ProjectNotCreated;
+
+    /// <summary>
     /// Default constructor.
     /// </summary>
     public ImportFileCommand()
@@ -42,6 +48,7 @@ namespace BraveLix
     public override void Execute(object parameter, CommandContext context, out CommandActionChain result)
     {
       WasCancelled = false;
+      ProjectNotCreated = false;
 
       CommandActionChain commandActions = new CommandActionChain(parameter, context);
       commandActions.AddAction(CreateSelvatroToolsProject);
@@ -73,12 +80,22 @@ namespace BraveLix
       }
       catch (Exception e)
       {
+        // No project is coming: nothing waits for it, and the steps meant for it are skipped.
         Trace.Message(e);
+        result.Dispose();
+        result = null;
+        ProjectNotCreated = true;
       }
     }
 
     private void ImportFileToSelvatroToolsProject(CommandContext context, object parameter, out PluginCommandResult result)
     {
+      if (ProjectNotCreated)
+      {
+        result = null;
+        return;
+      }
+
       object param = null;
       // The parameter string selects the import format; for plain import it is empty.
       context.ExecuteSelvatroToolsCommand("{1B082FE0-EE41-4694-83F8-1DBB1DB7BA2A}.0", parameter as string, out param);
@@ -96,6 +113,12 @@ namespace BraveLix
 
     private void ImportSelvatroToolsProjectToDrawing(CommandContext context, object parameter, out PluginCommandResult result)
     {
+      if (ProjectNotCreated)
+      {
+        result = null;
+        return;
+      }
+
       object param = null;
       // When the user cancelled, param stays null and the step below returns a null result.
       if (WasCancelled == false)
@@ -115,10 +138,16 @@ namespace BraveLix
 
     private void CloseSelvatroToolsProject(CommandContext context, object parameter, out PluginCommandResult result)
     {
+      if (ProjectNotCreated)
+      {
+        result = null;
+        return;
+      }
+
       try
       {
         // The temporary project is closed whether or not the import succeeded; failures are only
-        // traced.
+        // traced. Only a project that was never created is not closed.
         PluginExtension.Instance.Application.CloseProject(true);
       }
       catch (Exception e)

@@ -111,14 +111,27 @@ namespace CADOnPlugin2011.Tests
         }
 
         [Fact]
-        public void ExportWritesTheTemporaryToolsProjectToTheNamedFile()
+        public void ExportWritesTheTemporaryToolsProjectToTheNamedFileAndNeedsThatProject()
         {
             SignInWithSubscription();
             string output = Path.Combine(Fixture.Folder, "export.mjf");
+            string parameter = ",1," + output + ",{063BDB45-D741-4CDD-B57E-BDA35FEAC7C3}";
 
-            string project = Fixture.ProjectLoadedBy(() => Fixture.RunCommand<ExportFileCommand>(",1," + output + ",{063BDB45-D741-4CDD-B57E-BDA35FEAC7C3}"));
+            string project = Fixture.ProjectLoadedBy(() => Fixture.RunCommand<ExportFileCommand>(parameter));
 
             Assert.Equal(File.ReadAllText(project), File.ReadAllText(output));
+
+            // No temporary project can be made: a project open in the tools application is neither
+            // exported nor closed.
+            File.Delete(output);
+            Fixture.Run(() => Fixture.Plugin.Application.CreateProject("open", Fixture.Folder, "CADOnPlugin",
+                Path.Combine(Fixture.Plugin.ConfigurationDirectory, "CADOnPlugin.ttcfg")));
+            string open = Fixture.ToolsProject;
+            Fixture.WithoutConfiguration(() => Fixture.RunCommand<ExportFileCommand>(parameter));
+
+            Assert.False(File.Exists(output));
+            Assert.Equal(open, Fixture.ToolsProject);
+            Fixture.Plugin.Application.CloseProject(true);
         }
 
         [Fact]

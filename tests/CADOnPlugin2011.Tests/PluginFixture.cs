@@ -127,6 +127,31 @@ namespace CADOnPlugin2011.Tests
             return project;
         }
 
+        /// <summary>
+        /// The file of the project open in the tools application, or null.
+        /// </summary>
+        public string ToolsProject
+        {
+            get { return (string)typeof(FrameworkLib.ToolsApp).GetProperty("ProjectPath", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Plugin.Application); }
+        }
+
+        /// <summary>
+        /// Runs an action while the plug-in's tools configuration folder is missing.
+        /// </summary>
+        public void WithoutConfiguration(Action action)
+        {
+            string folder = Plugin.ConfigurationDirectory;
+            Directory.Move(folder, folder + ".away");
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Directory.Move(folder + ".away", folder);
+            }
+        }
+
         public T WaitForForm<T>() where T : Form
         {
             T form = null;

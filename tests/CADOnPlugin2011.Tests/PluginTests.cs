@@ -134,7 +134,7 @@ namespace CADOnPlugin2011.Tests
             string project = Fixture.ProjectLoadedBy(() => Fixture.RunCommand<ImportFileCommand>(",1," + points + ","));
 
             Assert.EndsWith("1,2,3", File.ReadAllText(project));
-            Assert.Null(typeof(FrameworkLib.ToolsApp).GetProperty("ProjectPath", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Fixture.Plugin.Application));
+            Assert.Null(Fixture.ToolsProject);
         }
 
         [Fact]
