@@ -177,7 +177,7 @@ namespace BraveLix
                                 // The low 16 bits are not treated as errors; only the high bits
                                 // set Error.
                                 if ((process.ExitCode & 0xFFFF0000) != 0)
-                                    Error = InstallerExitCodeToError((uint)process.ExitCode);
+                                    Error = InstallerExitCodeToError((uint)process.ExitCode & 0xFFFF0000);
                                 UpdateInfo = UpdateInfo.LoadFromXml(Path.Combine(folderPath, UpdateInfoFileName));
                             }
                         }
@@ -187,7 +187,11 @@ namespace BraveLix
                     }
                     catch (SystemException ex)
                     {
+                        // The installer could not be run, for example none was found: the owner is
+                        // told all the same.
                         Trace.Message(ex);
+                        Error = ex.Message;
+                        Finished?.Invoke(this, new EventArgs());
                     }
                 });
                 background_thread.Start();

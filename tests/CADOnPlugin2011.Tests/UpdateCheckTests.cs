@@ -40,7 +40,7 @@ namespace CADOnPlugin2011.Tests
         }
 
         [Fact]
-        public void CheckRunsTheInstallerAndListsItsBulletin()
+        public void CheckRunsTheInstallerAndListsItsBulletinOrShowsNoneWithoutAnInstaller()
         {
             string appDir = Fixture.Plugin.ApplicationDirectory;
             string installInfo = Path.Combine(appDir, "_install.xml");
@@ -68,6 +68,12 @@ namespace CADOnPlugin2011.Tests
                 Assert.False(none.Item3);
                 DateTime firstCheck = CheckForUpdatesCommand.GetCheckTime();
                 Assert.True(firstCheck > previous);
+
+                File.Delete(installInfo);
+                var noInstaller = CheckForUpdates();
+
+                Assert.Empty(noInstaller.Item1);
+                Assert.False(noInstaller.Item3);
             }
             finally
             {
