@@ -94,7 +94,9 @@ namespace BraveLix
                                 CurrentCommandResult.CommandState += new EventHandler<CommandResultEventArgs>(CurrentCommandResult_CommandState);
                                 CurrentCommandResult.CommandProgress += new EventHandler<CommandResultEventArgs>(CurrentCommandResult_CommandProgress);
                                 // Leaves with steps still queued. OnCommandStateChanged resumes
-                                // the chain when this result reaches Finished.
+                                // the chain when this result reaches Finished; its current state
+                                // is replayed, as a result may have finished before it was hooked.
+                                OnCommandStateChanged(cmdResult.CurrentState);
                                 break;
                             }
                             // particular results have no any events to get notifications about successful startup
