@@ -340,7 +340,7 @@ namespace BraveLix
                 if (!string.IsNullOrEmpty(StartThisProcessAfterExit))
                     StartProcessAfterExit(StartThisProcessAfterExit, 0);
 
-                EnterpriseServiceClient.Dispose();
+                EnterpriseServiceClient?.Dispose();
                 EnterpriseServiceClient = null;
             }
             catch (Exception ex)
@@ -375,7 +375,7 @@ namespace BraveLix
             try
             {
                 
-                Application.Fin();
+                Application?.Fin();
                 Application = null;
             }
             catch (Exception ex)
