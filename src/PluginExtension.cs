@@ -862,9 +862,9 @@ namespace BraveLix
                     return;
                 }
 
-                if (CurrentContext != null)
+                if (context != null)
                 {
-                    if (CurrentContext.HasCommandInAction)
+                    if (context.HasCommandInAction)
                     {
                         MessageBox.Show(ResourceManager.GetString("MessageCannotExecuteCommandWhileAntotherCommandRunning")); 
                         return;
