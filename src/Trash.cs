@@ -41,7 +41,7 @@ namespace BraveLix
         {
             try
             {
-                System.IO.StreamReader sr = File.OpenText(GetTrashFilePath());
+                using (System.IO.StreamReader sr = File.OpenText(GetTrashFilePath()))
                 for ( ; ; )
                 {
                     String line = sr.ReadLine();
@@ -52,8 +52,12 @@ namespace BraveLix
                     {
                         File.Delete(line);
                     }
+                    else if (Directory.Exists(line))
+                    {
+                        // Temporary folders are listed too, and go with what they hold.
+                        Directory.Delete(line, true);
+                    }
                 }
-                sr.Close();
 
                 File.Delete(GetTrashFilePath());
             }
