@@ -31,6 +31,7 @@ namespace BraveLix
             Form.Shown += new EventHandler(OnAuxiliaryFormShown);
             Form.Activated += new EventHandler(OnAuxiliaryFormActivated);
             Form.ShowDialog();
+            Form.Dispose();
         }
 
         public EnterpriseMethodCaller(string methodName, EnterpriseServiceClient client, string filePath, CommandContext context)
@@ -46,6 +47,7 @@ namespace BraveLix
             Form.Shown += new EventHandler(OnAuxiliaryFormShown);
             Form.Activated += new EventHandler(OnAuxiliaryFormActivated);
             Form.ShowDialog();
+            Form.Dispose();
         }
 
         public EnterpriseMethodCaller(string methodName, EnterpriseServiceClient client, bool bDownload, CommandContext context)
@@ -61,6 +63,7 @@ namespace BraveLix
             Form.Shown += new EventHandler(OnAuxiliaryFormShown);
             Form.Activated += new EventHandler(OnAuxiliaryFormActivated);
             Form.ShowDialog();
+            Form.Dispose();
         }
 
         /// <summary>
@@ -127,12 +130,12 @@ namespace BraveLix
                     // Try the one parameter version first, then the version with the callback object
                     try
                     {
-                        // Any exception from this call, including one thrown by the server method
-                        // itself, triggers the retry with the callback object.
+                        // Only a missing one-parameter method triggers the retry with the callback
+                        // object; an error of the server method itself is traced below.
                         Client.BasicServiceControl.GetType().InvokeMember(methodName, BindingFlags.InvokeMethod, null,
                             Client.BasicServiceControl, new object[] { handle });
                     }
-                    catch (Exception)
+                    catch (MissingMethodException)
                     {
                         Client.BasicServiceControl.GetType().InvokeMember(methodName, BindingFlags.InvokeMethod, null,
                             Client.BasicServiceControl, new object[] { handle, Caller });
@@ -141,7 +144,7 @@ namespace BraveLix
             }
             catch (Exception ex)
             {
-                // A failure of the retry is only traced, and the constructor returns normally.
+                // A failure of either call is only traced, and the constructor returns normally.
                 Trace.Message(ex);
             }
         }
