@@ -45,10 +45,9 @@ namespace BraveLix
           // The file is looked up relative to the application directory under tpsdata\enterprise.
           string config_file = Path.Combine(AppDir, "tpsdata\\enterprise\\EnterpriseRPC.xml");
           XmlSerializer serializer = new XmlSerializer(typeof(_ConfigFile));
-          // If deserialization throws, the reader is left open until it is collected.
-          StreamReader reader = new StreamReader(config_file);
-          _ConfigFile objs = (_ConfigFile)serializer.Deserialize(reader);
-          reader.Close();
+          _ConfigFile objs;
+          using (StreamReader reader = new StreamReader(config_file))
+            objs = (_ConfigFile)serializer.Deserialize(reader);
           // If the MESDK element is missing, this throws and the getter falls through to an empty
           // endpoint.
           return objs.MESDK.RootURL;
