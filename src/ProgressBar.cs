@@ -23,6 +23,9 @@ namespace BraveLix
 
         public void Start()
         {
+            // A dialog still shown from an earlier Running state is closed first.
+            End();
+
             try
             {
                 // If creating or showing the dialog fails, IsStarted stays false, so SetPercent,
