@@ -25,9 +25,9 @@ namespace BraveLix
 
             if (!string.IsNullOrEmpty(release_notes))
             {
-                // A multiline TextBox breaks lines only on CRLF, so bare LF endings are converted.
-                // Text that already has CRLF ends up with "\r\r\n".
-                textBoxFeatures.Text = release_notes.Replace("\n", "\r\n");
+                // A multiline TextBox breaks lines only on CRLF, so bare LF endings are converted;
+                // CRLF endings stay as they are.
+                textBoxFeatures.Text = release_notes.Replace("\r\n", "\n").Replace("\n", "\r\n");
             }
         }
 
