@@ -145,8 +145,8 @@ namespace BraveLix
 
       try
       {
-        // The project is always closed, even after a cancel, so no temporary project stays open.
-        // Only a project that was never created is not closed, so another one stays open.
+        // The project is closed even after a cancel, so no temporary project stays open. The step
+        // is skipped when no temporary project was created.
         PluginExtension.Instance.Application.CloseProject(true);
       }
       catch (Exception e)

@@ -147,7 +147,7 @@ namespace BraveLix
       try
       {
         // The temporary project is closed whether or not the import succeeded; failures are only
-        // traced. Only a project that was never created is not closed.
+        // traced. The step is skipped when no temporary project was created.
         PluginExtension.Instance.Application.CloseProject(true);
       }
       catch (Exception e)
