@@ -96,7 +96,7 @@ namespace BraveLix
         /// the resource only skips the warning.
         /// </summary>
         [CommandMethod("MAGNET_TOOLS")]
-        public void CommandMethod1()
+        public void MagnetTools()
         {
             if (PluginExtension.Instance.Standalone)
             {

@@ -46,7 +46,7 @@ namespace BraveLix
         }
 
         [CommandMethod("SELVATRO_COLLECT_SUPPORT_INFO")]
-        public static void SelvatroLicense()
+        public static void SelvatroCollectSupportInfo()
         {
             CommandMethodImpl(String.Empty);
         }

@@ -59,7 +59,7 @@ namespace BraveLix
     /// Implements command stub method.
     /// </summary>
     [CommandMethod("SELVATRO_ENTERPRISE_CHAT")]
-    public static void CommandMethod1()
+    public static void SelvatroEnterpriseChat()
     {
       CommandMethodImpl(string.Empty);
     }

@@ -69,7 +69,7 @@ namespace BraveLix
     /// Implements command stub method.
     /// </summary>
     [CommandMethod("SELVATRO_ENTERPRISE_LOGON")]
-    public static void CommandMethod1()
+    public static void SelvatroEnterpriseLogon()
     {
       CommandMethodImpl(string.Empty);
     }

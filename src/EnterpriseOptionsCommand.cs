@@ -54,7 +54,7 @@ namespace BraveLix
     /// Implements command stub method.
     /// </summary>
     [CommandMethod("SELVATRO_ENTERPRISE_OPTIONS")]
-    public static void CommandMethod1()
+    public static void SelvatroEnterpriseOptions()
     {
       CommandMethodImpl(string.Empty);
     }

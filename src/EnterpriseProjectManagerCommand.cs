@@ -72,7 +72,7 @@ namespace BraveLix
     /// Implements command stub method.
     /// </summary>
     [CommandMethod("SELVATRO_ENTERPRISE_PROJECT_MANAGER")]
-    public static void CommandMethod1()
+    public static void SelvatroEnterpriseProjectManager()
     {
       CommandMethodImpl(string.Empty);
     }

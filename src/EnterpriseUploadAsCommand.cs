@@ -285,7 +285,7 @@ namespace BraveLix
     /// Implements command stub method.
     /// </summary>
     [CommandMethod("SELVATRO_EXPORT_TO_ENTERPRISE_MJF")]
-    public static void CommandMethod1()
+    public static void SelvatroExportToEnterpriseMJF()
     {
       // Each entry point supplies an extension and a format id, in the list order that
       // ExportSelvatroToolsProjectToFile expects.
@@ -296,7 +296,7 @@ namespace BraveLix
     /// Implements command stub method.
     /// </summary>
     [CommandMethod("SELVATRO_EXPORT_TO_ENTERPRISE_TP3")]
-    public static void CommandMethod2()
+    public static void SelvatroExportToEnterpriseTP3()
     {
       CommandMethodImpl(new List<string> { ".tp3", "{3B86237C-C4FC-48FF-A728-816B9BA6A26A}" });
     }

@@ -55,7 +55,7 @@ namespace BraveLix
     /// Implements command stub method.
     /// </summary>
     [CommandMethod("SELVATRO_ENTERPRISE_UPLOAD")]
-    public static void CommandMethod1()
+    public static void SelvatroEnterpriseUpload()
     {
       CommandMethodImpl(string.Empty);
     }

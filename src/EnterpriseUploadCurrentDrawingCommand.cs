@@ -53,7 +53,7 @@ namespace BraveLix
     /// Implements command stub method.
     /// </summary>
     [CommandMethod("SELVATRO_EXPORT_TO_ENTERPRISE_CURRENT_DRAWING")]
-    public static void CommandMethod1()
+    public static void SelvatroExportToEnterpriseCurrentDrawing()
     {
       CommandMethodImpl(string.Empty);
     }
