@@ -70,9 +70,9 @@ namespace BraveLix
         /// </summary>
         public override void Execute(object parameter, CommandContext context, out CommandActionChain result)
         {
-            CommandActionChain els_chain = new CommandActionChain(parameter, context);
-            els_chain.AddAction(DoExecute);
-            result = els_chain;
+            CommandActionChain commandActions = new CommandActionChain(parameter, context);
+            commandActions.AddAction(DoExecute);
+            result = commandActions;
         }
 
         public override bool IsApplicable(object parameter)
