@@ -1,6 +1,6 @@
 using System;
 using System.Diagnostics;
-using AcadApplication = Autodesk.AutoCAD.Interop;
+using AcInterop = Autodesk.AutoCAD.Interop;
 
 namespace BraveLix
 {
@@ -12,7 +12,7 @@ namespace BraveLix
         /// </summary>
         private void RunSelvatroTools(object parameter)
         {
-            var acad = (AcadApplication.AcadApplication)Autodesk.AutoCAD.ApplicationServices.Application.AcadApplication;
+            var acad = (AcInterop.AcadApplication)Autodesk.AutoCAD.ApplicationServices.Application.AcadApplication;
             AcadDocument = acad.ActiveDocument;
             DocumentName = AcadDocument.FullName;
             AcadDocument.EndSave += OnAcadDocument_EndSave;

@@ -8,7 +8,7 @@ using System.Xml.Serialization;
 using System.Text;
 using System.Resources;
 using System.Reflection;
-using AcadApplication = Autodesk.AutoCAD.Interop;
+using AcInterop = Autodesk.AutoCAD.Interop;
 using jpcomLib;
 using System.IO;
 using Microsoft.Win32;
@@ -35,7 +35,7 @@ namespace BraveLix
             }
         }
 
-        AcadApplication.AcadDocument AcadDocument;
+        AcInterop.AcadDocument AcadDocument;
         public string DocumentName { get; private set; }
         public const int SW_RESTORE = 9;
 
