@@ -194,25 +194,20 @@ namespace BraveLix
         public void ExecuteSelvatroToolsCommand(string command_id, string cmd_param, out object obj)
         {
             obj = null;
-            dynamic magnet_tools = PluginExtension.Instance.Application.Commands;
-            ICommandsCollection2 cmds_coll = (ICommandsCollection2)magnet_tools;
-            dynamic cmd_dyn = cmds_coll[command_id];
-            IToolsCommand cmd = (IToolsCommand)cmd_dyn;
+            ICommandsCollection2 cmds_coll = (ICommandsCollection2)PluginExtension.Instance.Application.Commands;
+            IToolsCommand cmd = (IToolsCommand)cmds_coll[command_id];
             if (cmd != null)
                 obj = cmd.Execute(cmd_param);
         }
 
         public bool CanExecuteSelvatroToolsCommand(string command_id, string cmd_param)
         {
-            dynamic magnet_tools = PluginExtension.Instance.Application.Commands;
-            ICommandsCollection2 cmds_coll = (ICommandsCollection2)magnet_tools;
-            dynamic cmd_dyn = cmds_coll[command_id];
-            IToolsCommand cmd = (IToolsCommand)cmd_dyn;
+            ICommandsCollection2 cmds_coll = (ICommandsCollection2)PluginExtension.Instance.Application.Commands;
+            IToolsCommand cmd = (IToolsCommand)cmds_coll[command_id];
             if (cmd != null)
             {
-                string p = String.Empty;
                 // The availability check always passes an empty parameter; cmd_param is not used.
-                return cmd[p];
+                return cmd[String.Empty];
             }
             return false;
         }

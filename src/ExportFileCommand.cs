@@ -100,9 +100,8 @@ namespace BraveLix
 
       Trace.Message(string.Format(PluginExtension.Instance.ResourceManager.GetString("TraceMessagePreparingDataForExport")));
       object param = null;
-      string strr = "Silent";
       // "Silent" runs the drawing-to-project export without prompts.
-      context.ExecuteSelvatroToolsCommand("{41DE9D62-D3E5-4df8-AEF6-139C4400E6C3}.0", strr, out param);
+      context.ExecuteSelvatroToolsCommand("{41DE9D62-D3E5-4df8-AEF6-139C4400E6C3}.0", "Silent", out param);
       result = new SelvatroToolsCommandResult(context, param);
     }
 

@@ -24,8 +24,7 @@ namespace BraveLix
         {
             // Only the last extension is replaced. For example, "D:\Proj\site.dwg" gives
             // "D:\Proj\site.options.jff", and a bare "site.dwg" gives "\site.options.jff".
-            string tempas1 = Path.GetFileNameWithoutExtension(project_path);
-            return Path.GetDirectoryName(project_path) + "\\" + tempas1 + ".options.jff";
+            return Path.GetDirectoryName(project_path) + "\\" + Path.GetFileNameWithoutExtension(project_path) + ".options.jff";
         }
 
         /// <summary>
@@ -37,8 +36,7 @@ namespace BraveLix
         {
             // Built the same way as MakeOptionsFileName: "D:\Proj\site.dwg" gives
             // "D:\Proj\site.settings.jff".
-            string tempas1 = Path.GetFileNameWithoutExtension(project_path);
-            return Path.GetDirectoryName(project_path) + "\\" + tempas1 + ".settings.jff";
+            return Path.GetDirectoryName(project_path) + "\\" + Path.GetFileNameWithoutExtension(project_path) + ".settings.jff";
         }
     }
 }

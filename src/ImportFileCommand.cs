@@ -123,8 +123,7 @@ namespace BraveLix
       // When the user cancelled, param stays null and the step below returns a null result.
       if (WasCancelled == false)
       {
-        string strr = "Silent";
-        context.ExecuteSelvatroToolsCommand("{DC283591-F00D-432a-98EC-82BBBB1CE2E1}.0", strr, out param);
+        context.ExecuteSelvatroToolsCommand("{DC283591-F00D-432a-98EC-82BBBB1CE2E1}.0", "Silent", out param);
       }
 
       if (param == null)

@@ -49,7 +49,7 @@ namespace BraveLix
     public override bool IsApplicable(object parameter)
     {
       // The command is offered only when not in standalone mode.
-      return ((PluginExtension.Instance.Standalone == false) ? true : false);
+      return PluginExtension.Instance.Standalone == false;
     }
 
     private void DoExecute(CommandContext context, object parameter, out PluginCommandResult result)

@@ -257,8 +257,7 @@ namespace BraveLix
             string appPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
             COMFactory.UseManifestForCreation(Path.Combine(appPath, "Framework.dll.manifest"));
-            object objInstance = COMFactory.CreateComObject(new Guid("4E580F47-DCEE-4867-927A-E9062437E148"));
-            Application = (ToolsApp)objInstance;           
+            Application = (ToolsApp)COMFactory.CreateComObject(new Guid("4E580F47-DCEE-4867-927A-E9062437E148"));
 
             // If the first licence file is missing, the second one is used and the plug-in runs as
             // Standalone. That flag also switches the ribbon root name and the title and product
@@ -714,7 +713,7 @@ namespace BraveLix
                 Autodesk.AutoCAD.Ribbon.RibbonCommandButton ribbonButton = item as Autodesk.AutoCAD.Ribbon.RibbonCommandButton;
                 if (ribbonButton != null)
                 {
-                    string macro = ribbonButton.Macro.Clone() as string;
+                    string macro = ribbonButton.Macro;
 
                     return ContainsCommand(macro.Trim());
                 }
@@ -810,7 +809,7 @@ namespace BraveLix
                     System.Windows.Forms.Cursor.Position = pt;
                 }
                 else
-                    tooltip.Content = Translate.TranslateTooltipString((object)tooltip.Content, null);
+                    tooltip.Content = Translate.TranslateTooltipString(tooltip.Content, null);
             }
         }
 
