@@ -109,7 +109,7 @@ namespace BraveLix
             if(dr == System.Windows.Forms.DialogResult.Yes)
             {
                 StringBuilder sb = new StringBuilder();
-                sb.Append(bInstallNewVersion ? "update_mode newversion" : "update_mode features");
+                sb.Append(bInstallNewVersion ? UpdateCheckerByInstaller.InstallVersionCmdParam : UpdateCheckerByInstaller.InstallFeaturesCmdParam);
 
                 // An override file in the all-users folder redirects the installer to another
                 // update server; without the file, the installer gets only the mode.
@@ -120,7 +120,7 @@ namespace BraveLix
                     // The buffer holds 255 characters, so a longer URL is cut short; a missing key
                     // yields an empty URL after the switch.
                     GetPrivateProfileString("UpdateServer", "URL", "", serverURL, 255, strOverrideIniFilePath);
-                    sb.Append(" override_live_update_url ");
+                    sb.Append(UpdateCheckerByInstaller.InstallOverrideUpdateURLCmdParam);
                     sb.Append(serverURL.ToString());
                 }
 

@@ -76,8 +76,8 @@ namespace BraveLix
     }
 
     /// <summary>
-    /// ApplicationId is the all-zero Guid, equal to Guid.Empty.
+    /// ApplicationId is the all-zero Guid.
     /// </summary>
-    private static readonly System.Guid AppId = new System.Guid("00000000-0000-0000-0000-000000000000");
+    private static readonly System.Guid AppId = System.Guid.Empty;
   }
 }

@@ -130,7 +130,7 @@ namespace BraveLix
             try {
                 // An optional ini in the all-users folder redirects the update server for this
                 // run.
-                string ini_filename = Path.Combine(PluginExtension.Instance.Application[EPATH.PATH_ALLUSERS], "redirect_update.ini");
+                string ini_filename = Path.Combine(PluginExtension.Instance.Application[EPATH.PATH_ALLUSERS], FrameworkConst.SETTING_INI_DEVELOPER_SERVER_FILENAME);
                 Thread background_thread = new Thread((ThreadStart)delegate
                 {
                     try

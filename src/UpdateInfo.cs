@@ -22,7 +22,7 @@ namespace BraveLix
                 // Ticks are 100 ns, so seconds times 10,000,000 gives ticks.
                 if (!String.IsNullOrEmpty(value) && long.TryParse(value, out nSeconds))
                 {
-                    TimeSpan timespan = TimeSpan.FromTicks(nSeconds * 10000000);
+                    TimeSpan timespan = TimeSpan.FromTicks(nSeconds * TimeSpan.TicksPerSecond);
                     TimeStamp = new DateTime(1970, 1, 1).Add(timespan);
                 }
                 else
